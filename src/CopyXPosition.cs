@@ -1,0 +1,25 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class CopyXPosition : MonoBehaviour
+{
+	public Transform Source;
+
+	public float Offset;
+
+	public virtual void Update()
+	{
+		// Only x follows Source plus Offset; y and z keep this object's own values.
+		float x = this.Source.position.x + this.Offset;
+		Vector3 position = this.transform.position;
+		float newX;
+		position.x = (newX = x);
+		Vector3 newPosition;
+		this.transform.position = (newPosition = position);
+	}
+
+	public virtual void Main()
+	{
+	}
+}

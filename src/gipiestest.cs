@@ -1,0 +1,45 @@
+using System;
+using UnityEngine;
+
+
+[Serializable]
+public partial class gipiestest : MonoBehaviour {
+	public Vector2 LastPos;
+		public float LastTime;
+		public float Speed;
+		public float Distance;
+		public float TimeDifference;
+		public string GPSDatas;
+		
+		
+		public virtual void Start() {
+			if (!Input.location.isEnabledByUser)
+			return;
+			// Accuracy 5 metres, update distance 1 metre.
+			Input.location.Start(5f, 1f);
+		}
+		
+		public virtual void Update() {
+		}
+		
+		public virtual void OnGUI() {
+			// Shows GPSDatas, which nothing shown here ever assigns.
+			GUI.Label(new Rect((Screen.width / 4), 20, 200, 30), ("Longitude " + GPSDatas));
+		}
+		
+		/// <summary>
+		/// Same haversine distance in kilometres as RadarManager, taking separate latitude and
+		/// longitude in degrees.
+		/// </summary>
+		public virtual float GetDistance(float lat1, float lon1, float lat2, float lon2) {
+			float EarthRadiusKm = 6371;
+			float Lat1Radians = ((lat2 - lat1) * 0.017453292f);
+			float Lon1Radians = ((lon2 - lon1) * 0.017453292f);
+			float a = (( Mathf.Sin( Lat1Radians/2 ) * Mathf.Sin( Lat1Radians/2 ) ) + ( Mathf.Sin( Lon1Radians/2 ) * Mathf.Sin( Lon1Radians/2 ) ) * Mathf.Cos( lat1 * 0.017453292f) * Mathf.Cos( lat2 * 0.017453292f));
+			float c = (2 * Mathf.Atan2( Mathf.Sqrt( a ), Mathf.Sqrt( (1 - a) ) ));
+			return (EarthRadiusKm * c);
+		}
+		
+		
+	
+}
