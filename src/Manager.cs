@@ -139,6 +139,9 @@ public class Manager: MonoBehaviour {
 
 	public LanguageSelector LanguageSelector;
 
+	// The address that TestInternetAvailability pings.
+	public string PingAddress = "74.125.224.72";
+
 	
 
 	public virtual void Start() {
@@ -1220,7 +1223,7 @@ public class Manager: MonoBehaviour {
 		
 		while (true) {
 		
-		    Ping testPing = new Ping("74.125.224.72");
+		    Ping testPing = new Ping(PingAddress);
 		 
 		    // This while loop will run until the ping returns a value
 		    timeTaken = 0f;
