@@ -12,9 +12,9 @@ public partial class RadarLabel : MonoBehaviour {
 	public UILabel Lejbl;
 	
 	public virtual void Update() {
-		// Blips at scale 38 or less get no label, so only the two larger recency sizes (40 and 35)
+		// Blips at scale 30 or less get no label, so only the two larger recency sizes (40 and 35)
 		// show a distance.
-		if(!(Blip.localScale.x <= 38)) {
+		if(!(Blip.localScale.x <= 30)) {
 			float X = Blip.position.x + Offset;
 			var newpos = transform.position;
 			newpos.x = X;

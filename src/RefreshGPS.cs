@@ -9,9 +9,10 @@ public partial class RefreshGPS : MonoBehaviour {
 	public Manager Manager;
 	
 	/// <summary>
-	/// Does nothing on click; the button has no effect.
+	/// Fetches the GPS fix at once, without waiting for the next second.
 	/// </summary>
 	public virtual void OnClick() {
+		Manager.RetrieveGPS();
 	}
 	
 }

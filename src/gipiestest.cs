@@ -20,10 +20,20 @@ public partial class gipiestest : MonoBehaviour {
 		}
 		
 		public virtual void Update() {
+			LocationInfo fix = Input.location.lastData;
+			if (fix.timestamp == LastTime)
+			return;
+			Distance = GetDistance(LastPos.x, LastPos.y, fix.latitude, fix.longitude);
+			TimeDifference = (float)fix.timestamp - LastTime;
+			// Kilometres over seconds, in km/h.
+			Speed = Distance / TimeDifference * 3600;
+			LastPos = new Vector2(fix.latitude, fix.longitude);
+			LastTime = (float)fix.timestamp;
+			GPSDatas = fix.longitude.ToString();
 		}
 		
 		public virtual void OnGUI() {
-			// Shows GPSDatas, which nothing shown here ever assigns.
+			// Shows GPSDatas, the last fix's longitude.
 			GUI.Label(new Rect((Screen.width / 4), 20, 200, 30), ("Longitude " + GPSDatas));
 		}
 		
