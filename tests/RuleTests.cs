@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.Hosting;
 using UnityEngine;
@@ -73,7 +74,7 @@ public class RuleTests : SceneTest
 	}
 
 	[Fact]
-	public void BadReportRecordsAreSkippedAndEarlierSlotsCleared()
+	public async Task BadReportRecordsAreSkippedAndEarlierSlotsCleared()
 	{
 		string reply = "44.8*20.4*Čačak, Šumadijska*5?44.9*20.5*Novi Sad*6?45*20*Subotica*7?";
 		var server = WebApplication.Create(new[] { "--urls", "http://127.0.0.1:0" });
@@ -93,7 +94,7 @@ public class RuleTests : SceneTest
 		}
 		finally
 		{
-			server.StopAsync().Wait();
+			await server.StopAsync();
 		}
 	}
 
