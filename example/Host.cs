@@ -85,8 +85,6 @@ public static class Host
 
 	static T Add<T>(string name) where T : Component => Named(name).AddComponent<T>();
 
-	static float Number(string text) => float.Parse(text);
-
 	public static void Run(string line)
 	{
 		var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -113,12 +111,12 @@ public static class Host
 					Input.location.isEnabledByUser = words[1] != "off";
 					if (words[1] != "off")
 					{
-						Input.location.lastData = new LocationInfo { latitude = Number(words[1]), longitude = Number(words[2]), horizontalAccuracy = Number(words[3]), timestamp = Time.time };
-						GPSTest.speed = Number(words[4]);
+						Input.location.lastData = new LocationInfo { latitude = float.Parse(words[1]), longitude = float.Parse(words[2]), horizontalAccuracy = float.Parse(words[3]), timestamp = Time.time };
+						GPSTest.speed = float.Parse(words[4]);
 					}
 					break;
 				case "wait":
-					for (int frame = (int)Math.Round(Number(words[1]) / Time.deltaTime); frame > 0 && !Quit; frame--)
+					for (int frame = (int)Math.Round(float.Parse(words[1]) / Time.deltaTime); frame > 0 && !Quit; frame--)
 						Engine.Frame();
 					break;
 				case "show":
