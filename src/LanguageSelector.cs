@@ -90,6 +90,7 @@ public class LanguageSelector : MonoBehaviour
 		this.TripDurationHeader.text = Language.Get("TRIP_DURATION");
 		this.TotalDistanceHeader.text = Language.Get("TOTAL_DISTANCE");
 		this.TotalCostHeader.text = Language.Get("TOTAL_COST");
+		this.EulaLabel.text = Language.Get("EULA");
 		this.AcceptEULALabel.text = Language.Get("ACCEPT");
 		this.DeclineEULALabel.text = Language.Get("DECLINE");
 		this.MainMenuStartLabel.text = Language.Get("START");
@@ -136,6 +137,7 @@ public class LanguageSelector : MonoBehaviour
 		this.TripDurationHeader.text = Language.Get("TRIP_DURATION");
 		this.TotalDistanceHeader.text = Language.Get("TOTAL_DISTANCE");
 		this.TotalCostHeader.text = Language.Get("TOTAL_COST");
+		this.EulaLabel.text = Language.Get("EULA");
 		this.AcceptEULALabel.text = Language.Get("ACCEPT");
 		this.DeclineEULALabel.text = Language.Get("DECLINE");
 		this.MainMenuStartLabel.text = Language.Get("START");

@@ -326,6 +326,7 @@ public class Manager: MonoBehaviour {
 		if (GPSStatusMessage != "Enabled" || PlayerPrefs.GetInt("InternetAvailable") != 1) {
 			reportButtonTest = false;
 			reportTest = false;
+			removeReportTest = false;
 			confirmReportTest = false;
 			bannedTest = false;
 		}
@@ -539,17 +540,17 @@ public class Manager: MonoBehaviour {
 		if(TripActive) {
 			CostHeader.text = Language.Get("TRIP_COST");
 			if(TripDistance > 0) {
-				if(PlayerPrefs.HasKey("FuelPer100KM")){
+				if(PlayerPrefs.HasKey("FuelPer100KM") && PlayerPrefs.HasKey("FuelCost")){
 					// Distances are always kept in km. For example, 250 km at 6 L/100 km and a
-					// fuel cost of 1.5 gives 250/100 * 6 * 1.5 = 22.50. float.Parse throws if
-					// FuelCost is missing or not a number.
+					// fuel cost of 1.5 gives 250/100 * 6 * 1.5 = 22.50. The cost stays 0 until
+					// FuelCost is set; float.Parse throws if it is not a number.
 					total = ((TripDistance / 100) * fuelUsage) * float.Parse(PlayerPrefs.GetString("FuelCost"));
 				}
 			}			
 		} else {			
 			CostHeader.text = Language.Get("TOTAL_COST");
 			if(Distance > 0) {
-				if(PlayerPrefs.HasKey("FuelPer100KM")){
+				if(PlayerPrefs.HasKey("FuelPer100KM") && PlayerPrefs.HasKey("FuelCost")){
 					total = ((Distance / 100) * fuelUsage) * float.Parse(PlayerPrefs.GetString("FuelCost"));
 				}
 			}
@@ -581,6 +582,10 @@ public class Manager: MonoBehaviour {
         yield return www;
         
 		print(www.text);
+		// A failed request keeps the reports and the address already known.
+		if(!string.IsNullOrEmpty(www.error)) {
+			yield break;
+		}
         string[] split;
 		string[] data;
 		// The reply is a list of records, each ended by '?', with fields separated by '*': lat,
@@ -880,7 +885,7 @@ public class Manager: MonoBehaviour {
 			AverageSpeedLabel.text = AverageSpeed.ToString("F1");
 		}
 		
-		RadarRotation = Mathf.Lerp(Radar.localRotation.eulerAngles.z, CompassHeading, Time.deltaTime); 		
+		RadarRotation = Mathf.LerpAngle(Radar.localRotation.eulerAngles.z, CompassHeading, Time.deltaTime); 		
 		Radar.localRotation = Quaternion.Euler(0,0,RadarRotation);
 		
 		
@@ -1029,12 +1034,13 @@ public class Manager: MonoBehaviour {
 			yield return null;
 		}
 		
+		// SaveReport sets SendingReport again for as long as its upload runs.
+		SendingReport = false;
 		// Only a counter of exactly -56, set by CancelReport, skips the upload. Any other value
 		// below zero means the 10 s wait ran out and the report at ReportLocation is saved.
 		if(ReportCancelCounter != -56) {
 			StartCoroutine(SaveReport());	
 		}
-		SendingReport = false;
 
 	}
 	
@@ -1176,8 +1182,11 @@ public class Manager: MonoBehaviour {
 		
 		print("User status: " + www.text);
 		
-		// Any reply other than "banned" sets the status to normal, including an empty reply from a
-		// failed request.
+		// A failed request keeps the status already known. Any other reply than "banned" sets the
+		// status to normal.
+		if(!string.IsNullOrEmpty(www.error)) {
+			yield break;
+		}
 		if(www.text == "banned") {
 			print("BANNED");
 			PlayerPrefs.SetString("Status", "banned");

@@ -113,11 +113,13 @@ public class JobTests : SceneTest
 	[Fact]
 	public void DistanceAndCostAddUpFromGpsSteps()
 	{
-		Run("send StartRunning");
+		Run("send StartRunning", "set FuelPer100KM 6");
 		for (int step = 0; step < 5; step++)
 			Run($"gps {44.8 + step * 0.00018} 20.4 10 72", "wait 1.1");
 		Assert.Equal("Please fill in the fuel details in Options", Text("StartMessage"));
-		Run("set FuelCost 1.5", "set FuelPer100KM 6", "set Currency EUR", "wait 0.1");
+		Assert.Equal(Manager.Distance.ToString("F3"), Text("DistanceLabel"));
+		Assert.Equal("0.00", Text("CostLabel"));
+		Run("set FuelCost 1.5", "set Currency EUR", "wait 0.1");
 		Assert.Equal("", Text("StartMessage"));
 		Assert.InRange(Manager.Distance, 0.075f, 0.085f);
 		Assert.Equal(Manager.Distance.ToString("F3"), Text("DistanceLabel"));

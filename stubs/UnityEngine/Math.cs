@@ -55,6 +55,8 @@ namespace UnityEngine
 		public static float Sqrt(float f) => (float)Math.Sqrt(f);
 		public static float Abs(float f) => Math.Abs(f);
 		public static float Lerp(float a, float b, float t) => a + (b - a) * Math.Clamp(t, 0, 1);
+		/// <summary>Lerp between angles in degrees, the short way round.</summary>
+		public static float LerpAngle(float a, float b, float t) => Lerp(a, a + ((b - a) % 360 + 540) % 360 - 180, t);
 		public static int FloorToInt(float f) => (int)Math.Floor(f);
 		public static int RoundToInt(float f) => (int)Math.Round(f);
 	}
