@@ -22,7 +22,7 @@ public partial class gipiestest : MonoBehaviour {
 		public virtual void Update() {
 			LocationInfo fix = Input.location.lastData;
 			if (fix.timestamp == LastTime)
-			return;
+				return;
 			Distance = GetDistance(LastPos.x, LastPos.y, fix.latitude, fix.longitude);
 			TimeDifference = (float)fix.timestamp - LastTime;
 			// Kilometres over seconds, in km/h.
