@@ -1007,10 +1007,10 @@ public class Manager: MonoBehaviour {
 		float R = 6371;
 		
 	    // This is the haversine formula on a sphere of radius 6371 km, so the result is in km.
-	    dLat = (lat2-lat1) * 0.017453292f;  // 0.017453292 => PI/180
-	    dLon = (lon2-lon1) * 0.017453292f; 
+	    dLat = (lat2-lat1) * Mathf.Deg2Rad;
+	    dLon = (lon2-lon1) * Mathf.Deg2Rad; 
 	    a = Mathf.Sin(dLat/2) * Mathf.Sin(dLat/2) +
-	            Mathf.Sin(dLon/2) * Mathf.Sin(dLon/2) * Mathf.Cos(lat1 * 0.017453292f) * Mathf.Cos(lat2 * 0.017453292f); 
+	            Mathf.Sin(dLon/2) * Mathf.Sin(dLon/2) * Mathf.Cos(lat1 * Mathf.Deg2Rad) * Mathf.Cos(lat2 * Mathf.Deg2Rad); 
 	    c = 2 * Mathf.Atan2(Mathf.Sqrt(a), Mathf.Sqrt(1-a)); 
 	    d = R * c; 
 	    return d;
@@ -1209,7 +1209,7 @@ public class Manager: MonoBehaviour {
 	public virtual float GetBearing(Vector2 tmpPosition1, Vector2 tmpPosition2) {
 		
 		// The result is the initial bearing in degrees, normalised to 0–360, clockwise from north.
-		float longitude = (tmpPosition2.y-tmpPosition1.y) * 0.017453292f;  // 0.017453292 => PI/180
+		float longitude = (tmpPosition2.y-tmpPosition1.y) * Mathf.Deg2Rad;
 		    float lat1 = tmpPosition1.x *  0.01745f;
 		    float lat2 = tmpPosition2.x * 0.01745f;
 		    

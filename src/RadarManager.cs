@@ -83,10 +83,10 @@ public partial class RadarManager : MonoBehaviour {
 	
 	public virtual float GetDistance(Vector2 Pos1, Vector2 Pos2) {
 		float EarthRadiusKm = 6371;
-		float Lat1Radians = ((Pos2.x - Pos1.x) * 0.017453292f);
-		float Lon1Radians = ((Pos2.y - Pos1.y) * 0.017453292f);
+		float Lat1Radians = ((Pos2.x - Pos1.x) * Mathf.Deg2Rad);
+		float Lon1Radians = ((Pos2.y - Pos1.y) * Mathf.Deg2Rad);
 		// Haversine formula with x as latitude and y as longitude, both in degrees.
-		float a = (( Mathf.Sin( Lat1Radians/2 ) * Mathf.Sin( Lat1Radians/2 ) ) + ( Mathf.Sin( Lon1Radians/2 ) * Mathf.Sin( Lon1Radians/2 ) ) * Mathf.Cos( Pos1.x * 0.017453292f) * Mathf.Cos( Pos2.x * 0.017453292f));
+		float a = (( Mathf.Sin( Lat1Radians/2 ) * Mathf.Sin( Lat1Radians/2 ) ) + ( Mathf.Sin( Lon1Radians/2 ) * Mathf.Sin( Lon1Radians/2 ) ) * Mathf.Cos( Pos1.x * Mathf.Deg2Rad) * Mathf.Cos( Pos2.x * Mathf.Deg2Rad));
 		float c = (2 * Mathf.Atan2( Mathf.Sqrt( a ), Mathf.Sqrt( (1 - a) ) ));
 		return (EarthRadiusKm * c);
 	}

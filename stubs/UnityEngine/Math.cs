@@ -47,6 +47,7 @@ namespace UnityEngine
 	public static class Mathf
 	{
 		public const float PI = (float)Math.PI;
+		public const float Deg2Rad = PI / 180;
 		public const float Rad2Deg = 180 / PI;
 
 		public static float Sin(float f) => (float)Math.Sin(f);
