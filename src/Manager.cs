@@ -778,9 +778,9 @@ public class Manager: MonoBehaviour {
 			
 			Alt = NewAltitude.ToString();
 			
-			float crapDistance;
+			float stepDistance;
 			float tmpSpeed;
-			crapDistance = 0.0f;
+			stepDistance = 0.0f;
 			tmpSpeed = 0.0f;
 		
 			if(NewPos != LastPos) {
@@ -792,28 +792,28 @@ public class Manager: MonoBehaviour {
 				if(LastTime==0) {
 					LastPos = NewPos;
 				}
-				crapDistance = GetDistance(LastPos.x,LastPos.y,NewPos.x,NewPos.y);
+				stepDistance = GetDistance(LastPos.x,LastPos.y,NewPos.x,NewPos.y);
 				
 				
 				// A step counts only if it lies between 5 m and 1 km, which drops jitter and
 				// jumps, or if this is the first fix.
-				if(crapDistance > 0.005f && crapDistance < 1 || LastTime == 0) {
+				if(stepDistance > 0.005f && stepDistance < 1 || LastTime == 0) {
 				
 					RadarManager.UpdateRotations();
 					
 					// The result is km per hour. Example: 0.01 km covered in 2 s gives 0.01 / 2 *
 					// 3600 = 18 km/h.
-					tmpSpeed = crapDistance / (Time.realtimeSinceStartup-LastTime) * 3600;
+					tmpSpeed = stepDistance / (Time.realtimeSinceStartup-LastTime) * 3600;
 					
 					// Distance is added only when the position-based speed is within 200 km/h of
 					// the GPS speed and the car is moving faster than 1 km/h.
 					if(Mathf.Abs(tmpSpeed-NewSpeed) < 200 && NewSpeed > 1) {
 						
-						Distance += crapDistance;
+						Distance += stepDistance;
 						
 						if(TripActive) {
 							if(LastPos.x != 0) {
-								TripDistance += crapDistance;	
+								TripDistance += stepDistance;	
 							}
 							
 							// Each trip point is written as "*" followed by elapsed seconds, lon,
@@ -1209,12 +1209,12 @@ public class Manager: MonoBehaviour {
 	public virtual float GetBearing(Vector2 tmpPosition1, Vector2 tmpPosition2) {
 		
 		// The result is the initial bearing in degrees, normalised to 0–360, clockwise from north.
-		float longitude = (tmpPosition2.y-tmpPosition1.y) * Mathf.Deg2Rad;
+		float dLon = (tmpPosition2.y-tmpPosition1.y) * Mathf.Deg2Rad;
 		    float lat1 = tmpPosition1.x *  0.01745f;
 		    float lat2 = tmpPosition2.x * 0.01745f;
 		    
-		    float y = Mathf.Sin(longitude) * Mathf.Cos(lat2);
-		    float x = Mathf.Cos(lat1)*Mathf.Sin(lat2) - Mathf.Sin(lat1)*Mathf.Cos(lat2)*Mathf.Cos(longitude);
+		    float y = Mathf.Sin(dLon) * Mathf.Cos(lat2);
+		    float x = Mathf.Cos(lat1)*Mathf.Sin(lat2) - Mathf.Sin(lat1)*Mathf.Cos(lat2)*Mathf.Cos(dLon);
 		    float bearing = Mathf.Atan2(y, x) * 57.29577f;
 		    
 		    if(bearing < 0) {

@@ -43,9 +43,9 @@ public partial class gipiestest : MonoBehaviour {
 		/// </summary>
 		public virtual float GetDistance(float lat1, float lon1, float lat2, float lon2) {
 			float EarthRadiusKm = 6371;
-			float Lat1Radians = ((lat2 - lat1) * Mathf.Deg2Rad);
-			float Lon1Radians = ((lon2 - lon1) * Mathf.Deg2Rad);
-			float a = (( Mathf.Sin( Lat1Radians/2 ) * Mathf.Sin( Lat1Radians/2 ) ) + ( Mathf.Sin( Lon1Radians/2 ) * Mathf.Sin( Lon1Radians/2 ) ) * Mathf.Cos( lat1 * Mathf.Deg2Rad) * Mathf.Cos( lat2 * Mathf.Deg2Rad));
+			float dLat = ((lat2 - lat1) * Mathf.Deg2Rad);
+			float dLon = ((lon2 - lon1) * Mathf.Deg2Rad);
+			float a = (( Mathf.Sin( dLat/2 ) * Mathf.Sin( dLat/2 ) ) + ( Mathf.Sin( dLon/2 ) * Mathf.Sin( dLon/2 ) ) * Mathf.Cos( lat1 * Mathf.Deg2Rad) * Mathf.Cos( lat2 * Mathf.Deg2Rad));
 			float c = (2 * Mathf.Atan2( Mathf.Sqrt( a ), Mathf.Sqrt( (1 - a) ) ));
 			return (EarthRadiusKm * c);
 		}
