@@ -13,10 +13,8 @@ public class CopyXPosition : MonoBehaviour
 		// Only x follows Source plus Offset; y and z keep this object's own values.
 		float x = this.Source.position.x + this.Offset;
 		Vector3 position = this.transform.position;
-		float newX;
-		position.x = (newX = x);
-		Vector3 newPosition;
-		this.transform.position = (newPosition = position);
+		position.x = x;
+		this.transform.position = position;
 	}
 
 	public virtual void Main()

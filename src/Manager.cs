@@ -759,10 +759,7 @@ public class Manager: MonoBehaviour {
 	
 	public virtual void UpdateGPS() {
 		
-		string tmpStatus;
-		tmpStatus = gpsActivityJavaClass.CallStatic<string>("getGPSStatus");
-		
-		GPSStatusMessage = tmpStatus;
+		GPSStatusMessage = gpsActivityJavaClass.CallStatic<string>("getGPSStatus");
 		
 		if(Reports[0].x != 0) {
 			if(ImperialUnits) {
@@ -1001,8 +998,6 @@ public class Manager: MonoBehaviour {
 		
 		float c;
 		
-		float d;
-		
 			
 		float R = 6371;
 		
@@ -1012,8 +1007,7 @@ public class Manager: MonoBehaviour {
 	    a = Mathf.Sin(dLat/2) * Mathf.Sin(dLat/2) +
 	            Mathf.Sin(dLon/2) * Mathf.Sin(dLon/2) * Mathf.Cos(lat1 * Mathf.Deg2Rad) * Mathf.Cos(lat2 * Mathf.Deg2Rad); 
 	    c = 2 * Mathf.Atan2(Mathf.Sqrt(a), Mathf.Sqrt(1-a)); 
-	    d = R * c; 
-	    return d;
+	    return R * c;
 		
 	}
 

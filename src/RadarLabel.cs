@@ -15,14 +15,12 @@ public partial class RadarLabel : MonoBehaviour {
 		// Blips at scale 30 or less get no label, so only the two larger recency sizes (40 and 35)
 		// show a distance.
 		if(!(Blip.localScale.x <= 30)) {
-			float X = Blip.position.x + Offset;
 			var newpos = transform.position;
-			newpos.x = X;
+			newpos.x = Blip.position.x + Offset;
 			transform.position = newpos;
 			
-			float Z = Blip.position.y;
 			var newpos2 = transform.position;
-			newpos2.y = Z;
+			newpos2.y = Blip.position.y;
 			transform.position = newpos2;
 			
 			if (this.Manager.ImperialUnits){
